@@ -6,5 +6,5 @@ using UnityEngine;
 public static class GameSetting
 {
     public static int numberOfCharacterPerPlayer = 2;
-    public static KeyCode[] characterInputs = { KeyCode.A, KeyCode.L, KeyCode.H, KeyCode.D };
+    public static KeyCode[] characterInputs = { KeyCode.A, KeyCode.L, KeyCode.D, KeyCode.H };
 }

@@ -160,8 +160,8 @@ public class GameplayManager : MonoBehaviour
             // Inputs alternate between the teams: even-indexed keys go to left characters with
             // isBlue false, and odd-indexed keys go to right characters with isBlue true, counted
             // from the far right inward.
-            characters[i*2].SetupCharacter(GameSetting.characterInputs[i*2], false);
-            characters[(GameSetting.numberOfCharacterPerPlayer - i) * 2 -1].SetupCharacter(GameSetting.characterInputs[i * 2+1], true);
+            characters[i].SetupCharacter(GameSetting.characterInputs[i*2], false);
+            characters[(GameSetting.numberOfCharacterPerPlayer * 2) - 1 - i].SetupCharacter(GameSetting.characterInputs[i * 2+1], true);
         }
     }
 

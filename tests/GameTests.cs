@@ -67,7 +67,7 @@ public class GameTests
         Assert.True(scene.ball.activeSelf);
         CharacterView[] characters = scene.Characters();
         Assert.Equal(new[] { -7.5f, -2.5f, 2.5f, 7.5f }, characters.Select(c => c.transform.position.x));
-        Assert.Equal(new[] { "charOrange", "charBlue", "charOrange", "charBlue" }, characters.Select(c => c.GetComponentInChildren<SpriteRenderer>().sprite.name));
+        Assert.Equal(new[] { "charOrange", "charOrange", "charBlue", "charBlue" }, characters.Select(c => c.GetComponentInChildren<SpriteRenderer>().sprite.name));
         FieldInfo inputKey = typeof(CharacterView).GetField("inputKey", BindingFlags.Instance | BindingFlags.NonPublic);
         Assert.Equal(new[] { KeyCode.A, KeyCode.D, KeyCode.H, KeyCode.L }, characters.Select(c => (KeyCode)inputKey.GetValue(c)));
     }
@@ -134,17 +134,17 @@ public class GameTests
     {
         StartMatch();
         scene.Hit(1, false);
-        scene.Hit(2, false, "OnCollisionStay2D");
-        scene.Hit(3, true);
+        scene.Hit(3, false, "OnCollisionStay2D");
+        scene.Hit(2, true);
         scene.Wait(frame);
-        Assert.True(Grounded(1) && Grounded(2));
-        Assert.False(Grounded(3));
+        Assert.True(Grounded(1) && Grounded(3));
+        Assert.False(Grounded(2));
         Assert.Equal("ballOrange", scene.ball.GetComponent<SpriteRenderer>().sprite.name);
 
-        scene.ball.transform.position = new Vector3(2.5f, 0);
-        scene.Hit(3, true);
+        scene.ball.transform.position = new Vector3(-2.5f, 0);
+        scene.Hit(2, true);
         scene.Wait(frame);
-        Assert.True(Grounded(3));
+        Assert.True(Grounded(2));
 
         Body(4).velocity = new Vector2(0, -25);
         scene.Hit(4, false);
