@@ -13,6 +13,7 @@ public class UIMainMenu : MonoBehaviour {
     private Image logotype;
     [SerializeField]
     private Text anyKey;
+    private float shadowAlpha;
 
     /// <summary>
     /// Registers this instance before starting the fade-in, since ShowAnimation goes through the
@@ -21,6 +22,7 @@ public class UIMainMenu : MonoBehaviour {
     private void Awake()
     {
         instance = this;
+        shadowAlpha = logo.GetComponent<Shadow>().effectColor.a;
         ShowAnimation();
     }
 
@@ -42,7 +44,7 @@ public class UIMainMenu : MonoBehaviour {
     {
         // The shadow's alpha as set in the scene is kept as the ceiling; each frame scales it by i
         // so the shadow fades with the image.
-        float alpha = logo.GetComponent<Shadow>().effectColor.a;
+        float alpha = shadowAlpha;
         float gray = anyKey.color.r;
         anyKey.color = new Color(gray, gray, gray, 0);
         for (float i = 0; i < 1; i += Time.deltaTime * 2)
@@ -72,7 +74,7 @@ public class UIMainMenu : MonoBehaviour {
 
     IEnumerator HideAnimation()
     {
-        float alpha = logo.GetComponent<Shadow>().effectColor.a;
+        float alpha = shadowAlpha;
         float gray = anyKey.color.r;
         anyKey.color = new Color(gray, gray, gray, 0);
         for (float i = 1; i > 0; i -= Time.deltaTime * 2)

@@ -196,6 +196,7 @@ public class GameTests
         scene.Wait(1);
         AssertAt(0, 2, -6.5f, scene.camera.transform);
         Assert.True(scene.logo.color.a > 0.9f);
+        Assert.Equal(0.5f, scene.logo.GetComponent<UnityEngine.UI.Shadow>().effectColor.a, 0.05f);
 
         Input.Press(KeyCode.L);
         scene.Wait(2.2f);
