@@ -14,7 +14,7 @@ public class CharacterView : MonoBehaviour
 
     private const float jumpSpeed = 10;
     private const float jumpGravityIncreaseAcceleration = 10f;
-    private const float fallGravitySpeed = 3f;
+    private const float fallGravityScale = 3f;
     private const float chargeTime = 1f;
 
     private const float minStompSpeed = 10f;
@@ -92,7 +92,7 @@ public class CharacterView : MonoBehaviour
             yield return 0;
         }
 
-        rb.gravityScale = fallGravitySpeed;
+        rb.gravityScale = fallGravityScale;
         yield return 0;
     }
 
@@ -129,7 +129,7 @@ public class CharacterView : MonoBehaviour
         // A landing during the charge sets grounded, and then the stomp velocity is not applied.
         if (currentState == CharacterState.jumpcharge)
         {
-            rb.gravityScale = fallGravitySpeed;
+            rb.gravityScale = fallGravityScale;
             rb.velocity = new Vector2(0, -Mathf.Lerp(minStompSpeed, maxStompSpeed, charge));
             currentState = CharacterState.stomp;
         }
@@ -163,10 +163,10 @@ public class CharacterView : MonoBehaviour
             Grounded();
         }
 
-        Ball rb = col.gameObject.GetComponent<Ball>();
-        if (rb != null)
+        Ball ball = col.gameObject.GetComponent<Ball>();
+        if (ball != null)
         {
-            rb.SetColor(isBlue);
+            ball.SetColor(isBlue);
         }
 
         float impact = GetComponent<Rigidbody2D>().velocity.magnitude;
