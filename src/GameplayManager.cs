@@ -59,15 +59,15 @@ public class GameplayManager : MonoBehaviour
         // must leave the ground fully.
         if (ball.transform.position.x < -groundCount/2f*groundWidth -0.25f)
         {
-            ScoreTeam1();
+            ScoreForBlue();
         }
         if (ball.transform.position.x > groundCount / 2f * groundWidth + 0.25f)
         {
-            ScoreTeam2();
+            ScoreForOrange();
         }
     }
 
-    private void ScoreTeam1()
+    private void ScoreForBlue()
     {
         scoreBlue++;
         UIScoreBoard.SetScore(scoreOrange, scoreBlue);
@@ -77,7 +77,7 @@ public class GameplayManager : MonoBehaviour
         if (scoreBlue >= 3)
             StartCoroutine(GameEnd());
     }
-    private void ScoreTeam2()
+    private void ScoreForOrange()
     {
         scoreOrange++;
         UIScoreBoard.SetScore(scoreOrange, scoreBlue);
