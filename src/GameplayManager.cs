@@ -149,7 +149,7 @@ public class GameplayManager : MonoBehaviour
             characters[i] = Instantiate(charTemplate);
             // Characters spread evenly over the left half; with 2 per player each takes 10
             // segments, giving x = -7.5 and -2.5. The right side mirrors them.
-            characters[i].transform.position = new Vector3((-20 + groundCount / GameSetting.numberOfCharacterPerPlayer /2 * (i+0.5f)) * 0.5f , 1, 0);
+            characters[i].transform.position = new Vector3((-groundCount / 2 + groundCount / GameSetting.numberOfCharacterPerPlayer /2 * (i+0.5f)) * groundWidth , 1, 0);
 
             characters[(GameSetting.numberOfCharacterPerPlayer*2) - 1-i] = Instantiate(charTemplate);
             characters[(GameSetting.numberOfCharacterPerPlayer * 2) - 1 - i].transform.position = new Vector3(-characters[i].transform.position.x, characters[i].transform.position.y, characters[i].transform.position.z);
@@ -172,10 +172,10 @@ public class GameplayManager : MonoBehaviour
         for (int i = 0; i < grounds.Length; i++)
         {
             grounds[i] = Instantiate(groundTemplate);
-            grounds[i].transform.localScale = new Vector3(0.5f, 1, 1);
+            grounds[i].transform.localScale = new Vector3(groundWidth, 1, 1);
             // Segments sit 0.5 apart from -10 up to 9.5. Integer division makes -Length/2 equal to
             // -20.
-            grounds[i].transform.position = new Vector3((-grounds.Length / 2 + i)*0.5f, 0);
+            grounds[i].transform.position = new Vector3((-grounds.Length / 2 + i)*groundWidth, 0);
 
             // Each segment has a zero-length spring on this object that pulls it back to its rest
             // position, so ripples settle.
