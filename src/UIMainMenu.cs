@@ -44,15 +44,14 @@ public class UIMainMenu : MonoBehaviour {
     {
         // The shadow's alpha as set in the scene is kept as the ceiling; each frame scales it by i
         // so the shadow fades with the image.
-        float alpha = shadowAlpha;
         float gray = anyKey.color.r;
         anyKey.color = new Color(gray, gray, gray, 0);
         for (float i = 0; i < 1; i += Time.deltaTime * 2)
         {
             logo.color = new Color(1, 1, 1, i);
-            logo.GetComponent<Shadow>().effectColor = new Color(0, 0, 0, alpha * i);
+            logo.GetComponent<Shadow>().effectColor = new Color(0, 0, 0, shadowAlpha * i);
             logotype.color = new Color(1, 1, 1, i);
-            logotype.GetComponent<Shadow>().effectColor = new Color(0, 0, 0, alpha * i);
+            logotype.GetComponent<Shadow>().effectColor = new Color(0, 0, 0, shadowAlpha * i);
             yield return null;
         }
         for (float i = 0; i < 1; i += Time.deltaTime * 2)
@@ -74,15 +73,14 @@ public class UIMainMenu : MonoBehaviour {
 
     IEnumerator HideAnimation()
     {
-        float alpha = shadowAlpha;
         float gray = anyKey.color.r;
         anyKey.color = new Color(gray, gray, gray, 0);
         for (float i = 1; i > 0; i -= Time.deltaTime * 2)
         {
             logo.color = new Color(1, 1, 1, i);
-            logo.GetComponent<Shadow>().effectColor = new Color(0, 0, 0, alpha * i);
+            logo.GetComponent<Shadow>().effectColor = new Color(0, 0, 0, shadowAlpha * i);
             logotype.color = new Color(1, 1, 1, i);
-            logotype.GetComponent<Shadow>().effectColor = new Color(0, 0, 0, alpha * i);
+            logotype.GetComponent<Shadow>().effectColor = new Color(0, 0, 0, shadowAlpha * i);
             anyKey.color = new Color(gray, gray, gray, i);
             yield return null;
         }
